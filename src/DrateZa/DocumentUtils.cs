@@ -10,7 +10,7 @@ namespace DrateZa
 		/// <param name="val">The given value.</param>
 		/// <param name="ceil">Indicate if we want to round this value up.</param>
 		/// <returns>A 'nice' number</returns>
-		public static double NiceNumber(double val, bool ceil = false)
+		public static double NiceNumber(this double val, bool ceil = false)
 		{
 			if (val == 0.0)
 				return val;
@@ -35,5 +35,17 @@ namespace DrateZa
 			
 			return absVal;
 		}
+
+		/// <summary>
+		/// the well's time to UTC
+		/// </summary>
+		public static DateTime FromTimeZoneOffsetHours(this DateTime date, double hours)
+			=> DateTime.SpecifyKind(date.AddHours(-hours), DateTimeKind.Utc);
+
+		/// <summary>
+		/// UTC to the well's time
+		/// </summary>
+		public static DateTime ToTimeZoneOffsetHours(this DateTime date, double hours)
+			=> DateTime.SpecifyKind(date.AddHours(hours), DateTimeKind.Unspecified);
 	}
 }
