@@ -100,10 +100,11 @@ namespace DrateZa
 
 		public override int GetPagesCount()
 		{
-			var begin = Begin;
+			var wellInfo = dataSource.GetWellInfo();
+			var begin = Begin.FromTimeZoneOffsetHours(wellInfo.TimeZoneOffsetTotalHours);
 			if (begin < analyzeResult.MinDate)
 				begin = analyzeResult.MinDate;
-			var end = End;
+			var end = End.FromTimeZoneOffsetHours(wellInfo.TimeZoneOffsetTotalHours);
 			if (end > analyzeResult.MaxDate)
 				end = analyzeResult.MaxDate;
 

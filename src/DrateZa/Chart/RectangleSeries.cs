@@ -76,7 +76,7 @@ namespace DrateZa.Chart
             list.Add(prev);
             foreach (var d in data)
             {
-                if (prev.id != d.Mode)
+                if (prev.id != (accessor(d) ?? -1))
                 {
                     prev = new ModeRect { id = accessor(d) ?? -1, date = d.Date };
                     list.Add(prev);
