@@ -70,7 +70,7 @@ namespace DrateZa
 				}
 			};
 
-			var duration = (endHeader - beginHeader) / grid.VCount;
+			var duration = endHeader - beginHeader;
 			area.Draw(canvas, area_rect, beginHeader, duration, query);
 		}
 

@@ -129,6 +129,8 @@ namespace DrateZa
 				{
 					OnProgressInvoke("Формируется страница графиков.", float.NaN);
 					chartPagesCreator.AddPages(document);
+					document.Add(new AreaBreak(AreaBreakType.NEXT_PAGE));
+					dayDepthCreator.AddPages(document);
 				}
 				OnProgressInvoke("Сохранение.", 95);
 				document.Close();
@@ -180,6 +182,7 @@ namespace DrateZa
 			{
 				var charsCount = chartPagesCreator.GetPagesCount();
 				result += charsCount > 0 ? charsCount : 0;
+				result += dayDepthCreator.GetPagesCount();
 			}
 			if (WithEvents)
 			{
