@@ -180,6 +180,7 @@ namespace iText.Kernel.Pdf
 
 		internal void Close()
 		{
+			startPageHandlers.Clear(); // iTextSharp begins a page on closing that it does not write
 			if (document.IsOpen())
 				document.Close();
 		}
