@@ -7,9 +7,9 @@ namespace DrateZa.Tests
 	public class ChartsTests
 	{
 		// 10:00 in the well's time (UTC+5)
-		private static readonly DateTime beginUtc = new(2026, 3, 1, 5, 0, 0, DateTimeKind.Utc);
+		internal static readonly DateTime BeginUtc = new(2026, 3, 1, 5, 0, 0, DateTimeKind.Utc);
 
-		private static ReprotGeneratorPdf MakeGenerator(TestDataSource dataSource, int spans) => new(dataSource)
+		internal static ReprotGeneratorPdf MakeGenerator(TestDataSource dataSource, int spans) => new(dataSource)
 		{
 			Begin = new DateTime(2026, 3, 1, 10, 0, 0),
 			End = new DateTime(2026, 3, 1, 10, 0, 0).AddMinutes(64 * spans),
@@ -21,7 +21,7 @@ namespace DrateZa.Tests
 		public void ChartPagesForSpansWithData()
 		{
 			var dataSource = new TestDataSource();
-			for (var t = beginUtc; t < beginUtc.AddMinutes(128); t = t.AddSeconds(30))
+			for (var t = BeginUtc; t < BeginUtc.AddMinutes(128); t = t.AddSeconds(30))
 				dataSource.SaubTimes.Add(t);
 			var generator = MakeGenerator(dataSource, 3);
 
@@ -55,12 +55,12 @@ namespace DrateZa.Tests
 		public void FeedRegulatorStripFollowsItsOwnValue()
 		{
 			var dataSource = new TestDataSource();
-			for (var t = beginUtc; t < beginUtc.AddMinutes(64); t = t.AddSeconds(30))
+			for (var t = BeginUtc; t < BeginUtc.AddMinutes(64); t = t.AddSeconds(30))
 				dataSource.SaubTimes.Add(t);
 			dataSource.MakeSaub = t => new DataSaubReport
 			{
 				Date = t, Mode = 1, WellDepth = 1000, BitDepth = 990,
-				IdFeedRegulator = t < beginUtc.AddMinutes(32) ? 1 : 5,
+				IdFeedRegulator = t < BeginUtc.AddMinutes(32) ? 1 : 5,
 			};
 
 			using var pdf = TestDataSource.Make(MakeGenerator(dataSource, 1));

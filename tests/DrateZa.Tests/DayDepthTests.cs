@@ -10,17 +10,11 @@ namespace DrateZa.Tests
 		public void ReportEndsWithDepthLineAcrossPage()
 		{
 			var dataSource = new TestDataSource();
-			var beginUtc = new DateTime(2026, 3, 1, 5, 0, 0, DateTimeKind.Utc);
+			var beginUtc = ChartsTests.BeginUtc;
 			for (var t = beginUtc; t < beginUtc.AddMinutes(60); t = t.AddSeconds(30))
 				dataSource.SaubTimes.Add(t);
 			dataSource.MakeSaub = t => new DataSaubReport { Date = t, Mode = 1, WellDepth = 1000 + (t - beginUtc).TotalMinutes, BitDepth = 990 };
-			var generator = new ReprotGeneratorPdf(dataSource)
-			{
-				Begin = new DateTime(2026, 3, 1, 10, 0, 0),
-				End = new DateTime(2026, 3, 1, 11, 0, 0),
-				Step = TimeSpan.FromMinutes(1),
-				WithCharts = true,
-			};
+			var generator = ChartsTests.MakeGenerator(dataSource, 1);
 
 			using var pdf = TestDataSource.Make(generator);
 

@@ -1,5 +1,4 @@
 using AlvotoSaubReport.Model;
-using DrateZa;
 using UglyToad.PdfPig;
 
 namespace DrateZa.Tests
