@@ -88,8 +88,8 @@ namespace DrateZa
 				FontBase = FontBase,
 
 				StepsCount = chart.Grid.VCount,
-				WellDepthAccessor = a => (float)a.WellDepth.Value,
-				BitDepthAccessor = a => (float)a.BitDepth.Value,
+				WellDepthAccessor = a => (float?)a.WellDepth,
+				BitDepthAccessor = a => (float?)a.BitDepth,
 			};
 
 			HeaderPrefix = "Раздел \"графики\"";

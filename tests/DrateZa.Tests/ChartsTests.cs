@@ -69,5 +69,20 @@ namespace DrateZa.Tests
 				.Select(p => p.FillColor!.ToRGBValues()).ToList();
 			Assert.Contains(fills, c => c.r == 1 && Math.Abs(c.g - 128 / 255.0) < 0.01 && c.b == 0);
 		}
+
+		[Fact]
+		public void ChartPageWithoutDepthsLeavesTheirCellsEmpty()
+		{
+			var dataSource = new TestDataSource();
+			for (var t = BeginUtc; t < BeginUtc.AddMinutes(64); t = t.AddSeconds(30))
+				dataSource.SaubTimes.Add(t);
+			dataSource.MakeSaub = t => new DataSaubReport { Date = t, Mode = 1, BitDepth = t < BeginUtc.AddMinutes(32) ? null : 990 };
+
+			using var pdf = TestDataSource.Make(MakeGenerator(dataSource, 1));
+
+			var text = pdf.GetPage(2).Text;
+			Assert.Contains("10:30", text);
+			Assert.Contains("990", text);
+		}
 	}
 }
