@@ -180,8 +180,8 @@ namespace DrateZa
 			var result = 1;
 			if (WithCharts)
 			{
-				var charsCount = chartPagesCreator.GetPagesCount();
-				result += charsCount > 0 ? charsCount : 0;
+				var chartsCount = chartPagesCreator.GetPagesCount();
+				result += chartsCount > 0 ? chartsCount : 0;
 				result += dayDepthCreator.GetPagesCount();
 			}
 			if (WithEvents)
@@ -245,15 +245,15 @@ namespace DrateZa
 					.SetHorizontalAlignment(HorizontalAlignment.CENTER);
 				document.Add(Logo);
 			}
-			var rapidSurveys = (WithCharts ? "ВРЕМЕННАЯ ДИАГРАММА" : "")
+			var reportTitle = (WithCharts ? "ВРЕМЕННАЯ ДИАГРАММА" : "")
 				+ (WithEvents ? (WithCharts ? "\r\n И ЖУРНАЛ СОБЫТИЙ" : "ЖУРНАЛ СОБЫТИЙ") : "");
-			var paragraph = new Paragraph(rapidSurveys).AddStyle(StyleH1);
+			var paragraph = new Paragraph(reportTitle).AddStyle(StyleH1);
 			document.Add(paragraph);
-			var paragraph2 = new Paragraph($"период: {Begin:dd.MM.yyyy HH:mm} - {End:dd.MM.yyyy HH:mm}")
+			var periodParagraph = new Paragraph($"период: {Begin:dd.MM.yyyy HH:mm} - {End:dd.MM.yyyy HH:mm}")
 				.AddStyle(StyleBase)
 				.SetTextAlignment(TextAlignment.CENTER)
 				.SetMarginBottom(40);
-			document.Add(paragraph2);
+			document.Add(periodParagraph);
 			var table = new Table(1).UseAllAvailableWidth();
 			table.AddCell(MakeCellTextRight($"Заказчик: {info.Customer}"));
 			table.AddCell(MakeCellTextRight($"Месторождение: {info.Deposit}"));

@@ -50,8 +50,8 @@ namespace DrateZa.Chart
 		/// <returns>истина, если данные присутствовали</returns>
 		public bool Draw(PdfCanvas canvas, DateTime begin, TimeSpan step)
 		{
-			var listSaub = GetSparedData<DataSaubReport>(begin, step);
-			var listSpin = GetSparedData<DataSpinReport>(begin, step);
+			var listSaub = GetSparseData<DataSaubReport>(begin, step);
+			var listSpin = GetSparseData<DataSpinReport>(begin, step);
 			if (listSaub is null || !listSaub.Any())
 				return false;
 			drawArea = canvas.GetDocument().GetDefaultPageSize();
@@ -73,22 +73,22 @@ namespace DrateZa.Chart
 
 
 
-			var chartSubsystemStatesRect = new Rectangle(chartRect.GetRight(), chartBottom, FeedRegulatorWidth, chartModesHeight);
-			var chartFeedRegulatorRect = new Rectangle(chartRect.GetLeft() - SubsystemStatesWidth, chartBottom, SubsystemStatesWidth, chartModesHeight);
+			var chartFeedRegulatorRect = new Rectangle(chartRect.GetRight(), chartBottom, FeedRegulatorWidth, chartModesHeight);
+			var chartSubsystemStatesRect = new Rectangle(chartRect.GetLeft() - SubsystemStatesWidth, chartBottom, SubsystemStatesWidth, chartModesHeight);
 			var gridModes = new Grid() { Color = new DeviceRgb(180, 180, 180), HCount = 1, VCount = 1 };
-			gridModes.Draw(canvas, chartSubsystemStatesRect);
 			gridModes.Draw(canvas, chartFeedRegulatorRect);
+			gridModes.Draw(canvas, chartSubsystemStatesRect);
 			if (FeedRegulatorModes.Any())
 			{
-				var feedRegulatorRectanglseries = new RectangleSeries<DataSaubReport>(FeedRegulatorModes, static a => a.IdFeedRegulator);
-				feedRegulatorRectanglseries.Draw(canvas, chartSubsystemStatesRect, begin, step, listSaub);
+				var feedRegulatorRectangleSeries = new RectangleSeries<DataSaubReport>(FeedRegulatorModes, static a => a.IdFeedRegulator);
+				feedRegulatorRectangleSeries.Draw(canvas, chartFeedRegulatorRect, begin, step, listSaub);
 			}
 			if (SubsystemStates.Any())
 			{
-				var subsystemStates0 = new RectangleSeries<DataSpinReport>(SubsystemStates, static a => a.IsWorkingTorqueMaster ? 1 : 0);
-				subsystemStates0.Draw(canvas, chartFeedRegulatorRect, begin, step, listSpin);
-				var subsystemStates1 = new RectangleSeries<DataSpinReport>(SubsystemStates, static a => a.IsWorkingSpinMaster ? 2 : 0);
-				subsystemStates1.Draw(canvas, chartFeedRegulatorRect, begin, step, listSpin);
+				var torqueMasterStates = new RectangleSeries<DataSpinReport>(SubsystemStates, static a => a.IsWorkingTorqueMaster ? 1 : 0);
+				torqueMasterStates.Draw(canvas, chartSubsystemStatesRect, begin, step, listSpin);
+				var spinMasterStates = new RectangleSeries<DataSpinReport>(SubsystemStates, static a => a.IsWorkingSpinMaster ? 2 : 0);
+				spinMasterStates.Draw(canvas, chartSubsystemStatesRect, begin, step, listSpin);
 			}
 			for (var i = 0; i < Areas.Count; ++i)
 			{
@@ -102,14 +102,14 @@ namespace DrateZa.Chart
 		private float DrawHeader(PdfCanvas canvas)
 		{
 			var squareBlockHeight = 10;
-			var squareBlockWidth = 6.5f;
-			var squareBlockW = 12;
+			var seriesSquareHeight = 6.5f;
+			var squareBlockWidth = 12;
 			var squarePad = 3;
 			var fontSize = 8;
 			var y = drawArea.GetTop() - MarginTop - 15;
 			var y0 = y;
 			var x0 = drawArea.GetX() + MarginLeft;
-			var captionOffset = (squareBlockWidth - fontSize) / 2;
+			var captionOffset = (seriesSquareHeight - fontSize) / 2;
 			var areaWidth = (drawArea.GetWidth() - MarginLeft - MarginRight) / (1 + Areas.Count);
 			canvas.SetFontAndSize(FontBase, fontSize).SetStrokeColor(colorHeaderRectStroke);
 			DrawHeaderModes(canvas, y0, x0);
@@ -121,10 +121,10 @@ namespace DrateZa.Chart
 				foreach (var serie in area.Series)
 				{
 					canvas.SetFillColor(serie.Color)
-							.Rectangle(x0, ySquare, squareBlockW, squareBlockWidth)
+							.Rectangle(x0, ySquare, squareBlockWidth, seriesSquareHeight)
 							.FillStroke()
 							.BeginText()
-							.MoveText(x0 + squareBlockW + squarePad, ySquare + captionOffset)
+							.MoveText(x0 + squareBlockWidth + squarePad, ySquare + captionOffset)
 							.SetFillColor(colorHeaderText)
 							.ShowText(serie.Title)
 							.EndText();
@@ -141,7 +141,7 @@ namespace DrateZa.Chart
 			if (HeaderModes == null || !HeaderModes.Any())
 				return;
 			var squareBlockHeight = 10;
-			var squareBlockW = 12;
+			var squareBlockWidth = 12;
 			var squarePad = 3;
 			var fontSize = 8;
 			var captionOffset = (squareBlockHeight - fontSize) / 2;
@@ -152,10 +152,10 @@ namespace DrateZa.Chart
 				float ySquare = y - (squareBlockHeight + squarePad) * (squareIndex % maxSquaresInColumn);
 				var xSquare = x + 80 * (squareIndex / maxSquaresInColumn);
 				canvas.SetFillColor(h.Color)
-						.Rectangle(xSquare, ySquare, squareBlockW, squareBlockHeight)
+						.Rectangle(xSquare, ySquare, squareBlockWidth, squareBlockHeight)
 						.FillStroke()
 						.BeginText()
-						.MoveText(xSquare + squareBlockW + squarePad, ySquare + captionOffset)
+						.MoveText(xSquare + squareBlockWidth + squarePad, ySquare + captionOffset)
 						.SetFillColor(colorHeaderText)
 						.ShowText(h.Text)
 						.EndText();
@@ -164,7 +164,7 @@ namespace DrateZa.Chart
 			canvas.EndPath();
 		}
 
-		private IEnumerable<TData> GetSparedData<TData>(DateTime begin, TimeSpan step) where TData : DataReport
+		private IEnumerable<TData> GetSparseData<TData>(DateTime begin, TimeSpan step) where TData : DataReport
 		{
 			try
 			{
