@@ -11,7 +11,6 @@ using iText.Layout.Element;
 using iText.Layout.Properties;
 using System;
 using System.Collections.Generic;
-using TimeSpanString = System.String;
 
 namespace DrateZa
 {

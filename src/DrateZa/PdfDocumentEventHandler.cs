@@ -18,7 +18,6 @@ namespace DrateZa
 		{
 			if (currentEvent is PdfDocumentEvent docEvent)
 			{
-				var page = docEvent.GetPage();
 				var pageCount = docEvent.GetDocument().GetNumberOfPages();
 				
 				if (lastPageCount != pageCount)

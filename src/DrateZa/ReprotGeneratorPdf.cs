@@ -217,8 +217,8 @@ namespace DrateZa
 	class TitlePageCreator: PagesCreatorBase
 	{
 		private readonly WellInfoReport info;
-		public new bool WithCharts { get; set; }
-		public new bool WithEvents { get; set; }
+		public bool WithCharts { get; set; }
+		public bool WithEvents { get; set; }
 		public Style? StyleH1 { get; set; }
 		public DateTime Begin { get; set; }
 		public DateTime End { get; set; }

@@ -38,15 +38,9 @@ namespace iText.Kernel.Events
 	{
 		public const string START_PAGE = "StartPdfPage";
 		private readonly Pdf.PdfDocument document;
-		private readonly Pdf.PdfPage page;
 
-		internal PdfDocumentEvent(Pdf.PdfDocument document, Pdf.PdfPage page)
-		{
-			this.document = document;
-			this.page = page;
-		}
+		internal PdfDocumentEvent(Pdf.PdfDocument document) => this.document = document;
 
-		public Pdf.PdfPage GetPage() => page;
 		public Pdf.PdfDocument GetDocument() => document;
 	}
 }
@@ -196,7 +190,7 @@ namespace iText.Kernel.Pdf
 			public override void OnStartPage(Sharp.PdfWriter writer, iTextSharp.text.Document document)
 			{
 				foreach (var handler in pdfDocument.startPageHandlers)
-					handler.HandleEvent(new PdfDocumentEvent(pdfDocument, pdfDocument.GetLastPage()));
+					handler.HandleEvent(new PdfDocumentEvent(pdfDocument));
 			}
 		}
 	}

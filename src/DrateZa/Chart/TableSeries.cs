@@ -72,21 +72,12 @@ namespace DrateZa.Chart
                 return null;
 
             if (prev == null && next != null)
-            {
-                var result = accessor(next);
-                return result == null ? null : (double)result;
-            }
+                return accessor(next);
             if (prev != null && next == null)
-            {
-                var result = accessor(prev);
-                return result == null ? null : (double)result;
-            }
+                return accessor(prev);
 
             if (prev!.Date == next!.Date)
-            {
-                var result = accessor(prev);
-                return result == null ? null : (double)result;
-            }
+                return accessor(prev);
             var valP = accessor(prev);
             var valN = accessor(next);
 
@@ -94,10 +85,8 @@ namespace DrateZa.Chart
             var diffDate = (next!.Date - prev!.Date).TotalSeconds;
 
             var change = diffVal / diffDate; //change per 1 sec
-            var baseVal = (double?)valP;
 
-            var result2 = baseVal + change * (date - prev!.Date).TotalSeconds; // lerp val
-            return result2;
+            return valP + change * (date - prev!.Date).TotalSeconds; // lerp val
         }
     }
 }
